@@ -1,0 +1,66 @@
+using Microsoft.Xna.Framework;
+
+namespace EvdeFen.Particles
+{
+    
+    public class Vortex : Force
+    {
+        private Emitter mCenter = null;
+        private Vector3 mCentralDisplacement;
+        private bool mClockwise;
+
+        public Emitter Center
+        {
+            get { return mCenter; }
+            set { mCenter = value; }
+        }
+
+        public Vector3 CentralDisplacement
+        {
+            get { return mCentralDisplacement; }
+            set { mCentralDisplacement = value; }
+        }
+
+        public bool Clockwise
+        {
+            get { return mClockwise; }
+            set { mClockwise = value; }
+        }
+
+        public Vortex(string name, float lifeSpan, float delay,
+            Emitter center, Vector3 centralDisplacement, 
+            float magnitude, bool clockwise)
+            : base(name, lifeSpan, delay)
+        {
+
+
+            mCenter = center;
+            mMagnitude = magnitude;
+            mCentralDisplacement = centralDisplacement;
+            mClockwise = clockwise;
+        }
+        
+
+        public override object  Clone()
+        {
+            Vortex curl = new Vortex(mName + "_clone", mAge, mDelay, mCenter, mCentralDisplacement,
+                mMagnitude, mClockwise);
+
+            return curl;
+        }
+
+        public override void  Update(Emission  emission)
+        {
+            if (mCenter != null && emission.Age > mDelay && emission.Age < mLifeExpectancy + mDelay)
+            {
+                RecalculateForceVector(emission);
+
+                emission.Velocity3D += Vector3.Multiply(mForceVector, Ralnevan.ElapsedSeconds);
+            }
+        }
+
+        private void RecalculateForceVector(Emission newCenter)
+        {
+        }
+    }
+}
