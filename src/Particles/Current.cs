@@ -56,7 +56,7 @@ namespace EvdeFen.Particles
 
         public override object Clone()
         {
-            Current ret = new Current(mName + "_clone", mAge, mDelay, mDirection, mMagnitude);
+            Current ret = new Current(mName + "_clone", mLifeExpectancy, mDelay, mDirection, mMagnitude);
             return ret;
         }
 

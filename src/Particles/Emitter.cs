@@ -337,6 +337,20 @@ namespace EvdeFen.Particles
                 int emitterCount = 0;
                 base.Update();
 
+                // Scripted emissions whose time has come join the active ones and leave the schedule.
+                foreach (float time in new System.Collections.Generic.List<float>(mScriptedEmissions.Keys))
+                {
+                    if (mAge < time)
+                        continue;
+                    foreach (Emission emission in mScriptedEmissions[time])
+                    {
+                        mActiveScriptedEmissions.Add(emission);
+                        if (emission is Particle)
+                            Ralnevan.AddRenderable((Particle)emission, mBlendMode);
+                    }
+                    mScriptedEmissions.Remove(time);
+                }
+
                 bool stillAlive = false;
                 for (int em = 0; em < mRegularEmissions.Count; em++)
                 {
@@ -483,6 +497,12 @@ namespace EvdeFen.Particles
                 {
                     if (mRegularEmissions[em].Alive == false)
                         mRegularEmissions.RemoveAt(em);
+                }
+
+                for (int em = mActiveScriptedEmissions.Count - 1; em >= 0; em--)
+                {
+                    if (mActiveScriptedEmissions[em].Alive == false)
+                        mActiveScriptedEmissions.RemoveAt(em);
                 }
             }
         }

@@ -60,7 +60,7 @@ namespace EvdeFen.Particles
         /// subscribed to by an emitter or emission.</returns>
         public override object Clone()
         {
-            Gravitational newForce = new Gravitational(mName + "_clone", mAge, mDelay, mCenter, mCentralDisplacement, mMagnitude);
+            Gravitational newForce = new Gravitational(mName + "_clone", mLifeExpectancy, mDelay, mCenter, mCentralDisplacement, mMagnitude);
             return newForce;
         }
 

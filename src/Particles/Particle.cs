@@ -129,8 +129,22 @@ namespace EvdeFen.Particles
             return ret;
         }
 
+        /// <summary>
+        /// Sets the layer depth from the height on the screen as Sparx.DepthYBehavior says, and
+        /// stores it in Z, since the screen-space camera's depth runs from 0 to 1.
+        /// </summary>
         public void DepthJiggle()
         {
+            if (Sparx.DepthYBehavior == Sparx.DepthYRelationship.None)
+                return;
+
+            float depth = Y / (Sparx.DepthYRatio * Ralnevan.ScreenHeight);
+            if (Sparx.DepthYBehavior == Sparx.DepthYRelationship.Inverse)
+                depth = 1 - depth;
+
+            Z = depth;
+            if (depth < 0 || depth > 1)
+                Sparx.FlagOutOfBounds();
         }                
 
         public override void Update()

@@ -461,6 +461,7 @@ namespace EvdeFen.Particles
             saveFile.CommonAttributes.Type = SaveFileStruct.EntityType.Particle;
 
             saveFile.ParticleAttributes.LifeSpan = particle.LifeExpectancy;
+            saveFile.ParticleAttributes.Immortal = particle.Immortal;
             saveFile.ParticleAttributes.UVUpperLeft = particle.ParticleSprite.UVUpperLeft;
             saveFile.ParticleAttributes.UVLowerRight = particle.ParticleSprite.UVLowerRight;
             saveFile.ParticleAttributes.Width = particle.Width;
@@ -567,6 +568,14 @@ namespace EvdeFen.Particles
                     starving |= mEmitters[i].Starved;
                     if (!mEmitters[i].Alive)
                         mEmitters.RemoveAt(i);
+                }
+
+                for (int i = mAutoJigglies.Count - 1; i >= 0; i--)
+                {
+                    if (mAutoJigglies[i].Alive)
+                        mAutoJigglies[i].DepthJiggle();
+                    else
+                        mAutoJigglies.RemoveAt(i);
                 }
             }
 

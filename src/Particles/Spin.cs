@@ -40,7 +40,7 @@ namespace EvdeFen.Particles
 
         public override object  Clone()
         {
-            Spin spin = new Spin(mName + "_clone", mAge, mDelay, mCenter, mCentralDisplacement,
+            Spin spin = new Spin(mName + "_clone", mLifeExpectancy, mDelay, mCenter, mCentralDisplacement,
                 mMagnitude, mClockwise);
 
             return spin;
@@ -56,8 +56,24 @@ namespace EvdeFen.Particles
             }
         }
 
+        /// <summary>
+        /// The velocity that, over dT, carries the emission along its circle about the center in
+        /// the XY plane by mMagnitude * dT radians, in the same sense as Vortex, keeping its
+        /// distance; a frame of no time moves nothing.
+        /// </summary>
         private void RecalculateDisplacementVector(Emission newCenter, float dT)
         {
+            mForceVector = Vector3.Zero;
+            if (dT == 0)
+                return;
+
+            Vector3 radius = newCenter.Position3D - (mCenter.Position3D + mCentralDisplacement);
+            double angle = (mClockwise ? -mMagnitude : mMagnitude) * dT;
+            float cos = (float)System.Math.Cos(angle);
+            float sin = (float)System.Math.Sin(angle);
+            Vector3 turned = new Vector3(radius.X * cos - radius.Y * sin, radius.X * sin + radius.Y * cos, radius.Z);
+
+            mForceVector = Vector3.Multiply(turned - radius, 1f / dT);
         }
     }
 }

@@ -43,7 +43,7 @@ namespace EvdeFen.Particles
 
         public override object  Clone()
         {
-            Vortex curl = new Vortex(mName + "_clone", mAge, mDelay, mCenter, mCentralDisplacement,
+            Vortex curl = new Vortex(mName + "_clone", mLifeExpectancy, mDelay, mCenter, mCentralDisplacement,
                 mMagnitude, mClockwise);
 
             return curl;
@@ -59,8 +59,21 @@ namespace EvdeFen.Particles
             }
         }
 
+        /// <summary>
+        /// A force of the magnitude at right angles, in the XY plane, to the line from the center
+        /// to the emission: clockwise as seen from +Z (turning +Y toward +X), or the other way.
+        /// </summary>
         private void RecalculateForceVector(Emission newCenter)
         {
+            Vector3 radius = newCenter.Position3D - (mCenter.Position3D + mCentralDisplacement);
+            if (mClockwise)
+                mForceVector = new Vector3(radius.Y, -radius.X, 0);
+            else
+                mForceVector = new Vector3(-radius.Y, radius.X, 0);
+
+            if (mForceVector != Vector3.Zero)
+                mForceVector.Normalize();
+            mForceVector = Vector3.Multiply(mForceVector, mMagnitude);
         }
     }
 }
