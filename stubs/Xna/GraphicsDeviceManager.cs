@@ -1,4 +1,5 @@
-// A stand-in for the XNA Framework's GraphicsDeviceManager: its device exists once the manager does.
+// A stand-in for the XNA Framework's GraphicsDeviceManager: its device exists once the manager does,
+// and the back buffer keeps XNA's default size.
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Microsoft.Xna.Framework
@@ -6,13 +7,11 @@ namespace Microsoft.Xna.Framework
     public class GraphicsDeviceManager
     {
         private GraphicsDevice mGraphicsDevice = new GraphicsDevice();
-        private int mPreferredBackBufferWidth = 800;
-        private int mPreferredBackBufferHeight = 600;
 
         public GraphicsDeviceManager(Game game) { }
 
         public GraphicsDevice GraphicsDevice { get { return mGraphicsDevice; } }
-        public int PreferredBackBufferWidth { get { return mPreferredBackBufferWidth; } set { mPreferredBackBufferWidth = value; } }
-        public int PreferredBackBufferHeight { get { return mPreferredBackBufferHeight; } set { mPreferredBackBufferHeight = value; } }
+        public int PreferredBackBufferWidth { get { return 800; } }
+        public int PreferredBackBufferHeight { get { return 600; } }
     }
 }

@@ -29,8 +29,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public Vector3 ToVector3() { return new Vector3(mR / 255f, mG / 255f, mB / 255f); }
         public Vector4 ToVector4() { return new Vector4(ToVector3(), mA / 255f); }
 
-        public override string ToString() { return "{R:" + mR + " G:" + mG + " B:" + mB + " A:" + mA + "}"; }
-
         private static byte ToByte(float value)
         {
             return (byte)Math.Round(MathHelper.Clamp(value, 0, 1) * 255);

@@ -19,8 +19,8 @@ namespace Microsoft.Xna.Framework.Graphics
             foreach (Match technique in Regex.Matches(source, @"\btechnique\s+(\w+)\s*\{((?:[^{}]|\{[^{}]*\})*)\}"))
             {
                 List<EffectPass> passes = new List<EffectPass>();
-                foreach (Match pass in Regex.Matches(technique.Groups[2].Value, @"\bpass\s+(\w+)"))
-                    passes.Add(new EffectPass(pass.Groups[1].Value));
+                foreach (Match pass in Regex.Matches(technique.Groups[2].Value, @"\bpass\s+\w+"))
+                    passes.Add(new EffectPass());
                 mTechniques.Add(new EffectTechnique(technique.Groups[1].Value, new EffectPassCollection(passes)));
             }
             mCurrentTechnique = mTechniques.Count > 0 ? mTechniques.First : null;

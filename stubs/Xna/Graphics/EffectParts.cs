@@ -33,12 +33,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public class EffectPass
     {
-        private string mName;
-
-        internal EffectPass(string name) { mName = name; }
-
-        public string Name { get { return mName; } }
-
         public void Begin() { }
         public void End() { }
     }

@@ -6,18 +6,12 @@ namespace Microsoft.Xna.Framework.Graphics
     public class VertexStream
     {
         private VertexBuffer mVertexBuffer;
-        private int mOffsetInBytes;
-        private int mVertexStride;
 
         public VertexBuffer VertexBuffer { get { return mVertexBuffer; } }
-        public int OffsetInBytes { get { return mOffsetInBytes; } }
-        public int VertexStride { get { return mVertexStride; } }
 
         public void SetSource(VertexBuffer vb, int offsetInBytes, int vertexStride)
         {
             mVertexBuffer = vb;
-            mOffsetInBytes = offsetInBytes;
-            mVertexStride = vertexStride;
         }
     }
 
