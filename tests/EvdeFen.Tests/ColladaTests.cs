@@ -69,8 +69,12 @@ namespace EvdeFen.Tests
             Assert.Equal(new[] { 0, 1, 2, 0, 2, 3 }, Engine.DrawnIndices<int>());
             Engine.Near(Ralnevan.Basis * model.Transform, Ralnevan.WorldMatrix);
 
+            VertexBuffer drawn = Engine.Device.Vertices[0].VertexBuffer;
+            IndexBuffer indices = Engine.Device.Indices;
             Ralnevan.RemoveRenderable(model);
             Assert.Null(Engine.Draw());
+            model.Dispose();
+            Assert.True(drawn.IsDisposed && indices.IsDisposed);
         }
 
         [Fact]
