@@ -68,20 +68,14 @@ namespace EvdeFen.Tests
         /// An emitter at rest that spawns one copy of the given emission on the first frame, added
         /// to Sparx and run for that frame; returns the copy.
         /// </summary>
-        public static T SpawnOne<T>(T emissionType, Vector3 position, out Emitter emitter) where T : Emission
+        public static T SpawnOne<T>(T emissionType, Vector3 position) where T : Emission
         {
-            emitter = new Emitter("one", position, Vector3.Zero, Vector3.Zero, 0, 0, true, 0, 0.1f);
+            Emitter emitter = new Emitter("one", position, Vector3.Zero, Vector3.Zero, 0, 0, true, 0, 0.1f);
             emitter.DieAfter = 1;
             emitter.RegularEmissionType = emissionType;
             Sparx.AddEmitter(emitter);
             Frames(1);
             return (T)emitter.RegularEmissions[0];
-        }
-
-        public static T SpawnOne<T>(T emissionType, Vector3 position) where T : Emission
-        {
-            Emitter emitter;
-            return SpawnOne(emissionType, position, out emitter);
         }
 
         public static void Near(Vector3 expected, Vector3 actual, float tolerance = 1e-4f)
