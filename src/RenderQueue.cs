@@ -1,8 +1,8 @@
 /*
  * Holds what Ralnevan draws each frame: the COLLADA models, and the particles sorted by the blend
- * mode of the emitter that spawned them. Render draws the models first, then, while Sparx is
- * visible, each blend mode's particles as one batch of quads with that mode's blending set on the
- * device.
+ * mode of the emitter that spawned them. Render draws the models first, then the quads that callers
+ * queued on QuadRenderer as one batch of their own, then, while Sparx is visible, each blend mode's
+ * particles as one batch of quads with that mode's blending set on the device.
  */
 using System.Collections.Generic;
 using Microsoft.Xna.Framework.Graphics;
@@ -74,6 +74,8 @@ namespace EvdeFen
         {
             for (int i = 0; i < mModels.Count; i++)
                 mModels[i].Render();
+
+            QuadRenderer.RenderAllNow();
 
             if (!Sparx.Visible)
                 return;

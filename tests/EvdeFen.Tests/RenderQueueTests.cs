@@ -46,6 +46,26 @@ namespace EvdeFen.Tests
         }
 
         [Fact]
+        public void RenderToScreenDrawsTheCallersQuadsInABatchOfTheirOwn()
+        {
+            Engine.Start();
+            Texture2D texture = ParticleSprite.SpriteSheet;
+            QuadRenderer.RenderOnNextFrame(ref texture, new Vector3(1, 2, 3), 4, 6, 0.5f, Color.White);
+            QuadRenderer.RenderOnNextFrame(ref texture, new Vector3(7, 8, 9), 2, 2, 0, Color.White);
+
+            float[] vertices = Engine.Draw();
+
+            Assert.Equal(2 * 4 * 12, vertices.Length);
+            Assert.Equal(new[] { 1f, 2f, 3f, 0.5f, -2f, -3f }, vertices[0..6]);
+            Assert.Equal(new[] { 7f, 8f, 9f, 0f, -1f, -1f }, vertices[48..54]);
+            Assert.Null(Engine.Draw());
+
+            StartSparks(RenderQueue.BlendMode.AlphaBlend);
+            QuadRenderer.RenderOnNextFrame(ref texture, Vector3.Zero, 1, 1, 0, Color.White);
+            Assert.Equal(3 * 4 * 12, Engine.Draw().Length);
+        }
+
+        [Fact]
         public void RenderToScreenSetsTheFixedRenderState()
         {
             Engine.Start();
