@@ -70,8 +70,8 @@ namespace EvdeFen
             get
             {
                 if (mDirection != null) return mForwardVector;
-                else if (mTargetPoint != null) return Vector3.Normalize (mPosition - (Vector3)mTargetPoint);
-                else if (mTargetObject != null) return Vector3.Normalize (mPosition - mTargetObject.Position);
+                else if (mTargetPoint != null) return Vector3.Normalize ((Vector3)mTargetPoint - mPosition);
+                else if (mTargetObject != null) return Vector3.Normalize (mTargetObject.Position - mPosition);
                 return Vector3.Zero;
             }
             set
@@ -123,7 +123,8 @@ namespace EvdeFen
             }
             else
             {
-                look = mPosition - mUpVector;
+                //nothing to look at yet: the view stays as it is
+                return;
             }
 
             Ralnevan.ViewMatrix = Matrix.CreateLookAt (mPosition, look, mUpVector);

@@ -68,6 +68,12 @@ namespace EvdeFen
                 vertOffset++;
             }
 
+            //release the last frame's buffers before making this frame's
+            if (mVertexBuffer != null)
+                mVertexBuffer.Dispose ();
+            if (mIndexBuffer != null)
+                mIndexBuffer.Dispose ();
+
             mVertexBuffer = new VertexBuffer (Ralnevan.Graphics.GraphicsDevice, Quad.SizeInBytesAllVerts () * mQuads.Count, ResourceUsage.WriteOnly, ResourceManagementMode.Automatic);
             mVertexBuffer.SetData<float> (verts);
 
@@ -92,7 +98,19 @@ namespace EvdeFen
                 passes[i].Begin ();
                 Ralnevan.Graphics.GraphicsDevice.Vertices[0].SetSource (mVertexBuffer, 0, Quad.SizeInBytesOneVert());
                 Ralnevan.Graphics.GraphicsDevice.Indices = mIndexBuffer;
-                Ralnevan.Graphics.GraphicsDevice.DrawIndexedPrimitives (PrimitiveType.TriangleList, 0, 0, vertexCounter, 0, indCounter / 3);
+
+                //each run of quads that share a texture is drawn with that texture
+                int count;
+                for (int first = 0; first < mQuads.Count; first += count)
+                {
+                    count = 1;
+                    while (first + count < mQuads.Count && mQuads[first + count].Texture == mQuads[first].Texture)
+                        count++;
+
+                    mSpriteEffect.Parameters["xTexture"].SetValue (mQuads[first].Texture);
+                    mSpriteEffect.CommitChanges ();
+                    Ralnevan.Graphics.GraphicsDevice.DrawIndexedPrimitives (PrimitiveType.TriangleList, 0, first * 4, count * 4, first * 6, count * 2);
+                }
                 passes[i].End ();
             }
 

@@ -61,7 +61,9 @@ namespace EvdeFen
                     if (stream != null)
                     {
                         //compile the file
-                        CompiledEffect fx = Effect.CompileEffectFromFile (stream, null, null, CompilerOptions.None, TargetPlatform.Windows);
+                        CompiledEffect fx;
+                        using (stream)
+                            fx = Effect.CompileEffectFromFile (stream, null, null, CompilerOptions.None, TargetPlatform.Windows);
                         if (!fx.Success)
                         {
                             string err = "The fx file " + name + " contains the following errors and cannot be compiled: \n";

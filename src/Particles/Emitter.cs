@@ -312,6 +312,9 @@ namespace EvdeFen.Particles
                 clone.mRegularEmissionType = (Emission)mRegularEmissionType.Clone();
 
             clone.mScriptedEmissions = new System.Collections.Generic.Dictionary<float, System.Collections.Generic.List<Emission>>();
+            foreach (float time in mScriptedEmissions.Keys)
+                foreach (Emission emission in mScriptedEmissions[time])
+                    clone.AddScriptedEmission((Emission)emission.Clone(), time);
 
             clone.mActiveScriptedEmissions = new System.Collections.Generic.List<Emission>();
 
@@ -384,9 +387,8 @@ namespace EvdeFen.Particles
                     float a = 1;
                     while (mSpawnCounter > 0 && !Suicidal)
                     {
-                        if (Sparx.ParticleCount > Sparx.ParticleBudget)
-                            mStarved = true;
-                        else if (mEmissionCap == -1 || EmitterCount + ParticleCount <= mEmissionCap)
+                        mStarved = Sparx.ParticleCount > Sparx.ParticleBudget;
+                        if (!mStarved && (mEmissionCap == -1 || EmitterCount + ParticleCount <= mEmissionCap))
                         {
                             mSpawnCount++;
 
@@ -422,6 +424,7 @@ namespace EvdeFen.Particles
                                 newEmission = emitter;
 
                                 mRegularEmissions.Add(emitter);
+                                mEmitterCount += emitter.EmitterCount;
                              }
                             else if(mRegularEmissionType as Particle != null)
                             {
@@ -434,6 +437,7 @@ namespace EvdeFen.Particles
                                 newEmission = particle;
                                 
                                 mRegularEmissions.Add(particle);
+                                mParticleCount += particle.ParticleCount;
                                 Ralnevan.AddRenderable(particle, mBlendMode);
                             }
 

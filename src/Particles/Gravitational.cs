@@ -87,7 +87,8 @@ namespace EvdeFen.Particles
         /// <summary>
         /// Recalculates a vector to add to the emission velocity.  The vector
         /// points from the emission towards the center emitter (plus any central
-        /// displacement) and has a length equal to the magnitude.
+        /// displacement) and has a length equal to the magnitude; an emission
+        /// on the center itself gets none.
         /// 
         /// Changes affect the protected mForceVector member, but do NOT cause
         /// the changes.  It is up to the calling method to do a 
@@ -97,7 +98,8 @@ namespace EvdeFen.Particles
         private void RecalculateForceVector(Emission newCenter)
         {
             mForceVector = mCenter.Position3D + mCentralDisplacement - newCenter.Position3D;
-            mForceVector.Normalize();
+            if (mForceVector != Vector3.Zero)
+                mForceVector.Normalize();
             mForceVector = Vector3.Multiply(mForceVector, mMagnitude);   
         }
     }

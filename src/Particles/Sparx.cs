@@ -261,10 +261,11 @@ namespace EvdeFen.Particles
         {
             try
             {
-                FileStream stream = File.Open(fileName, FileMode.Create);
-                XmlSerializer serializer = new XmlSerializer(typeof(SaveFileStruct));
-                serializer.Serialize(stream, GetSerializable(rootEmitter));
-                stream.Close();
+                using (FileStream stream = File.Open(fileName, FileMode.Create))
+                {
+                    XmlSerializer serializer = new XmlSerializer(typeof(SaveFileStruct));
+                    serializer.Serialize(stream, GetSerializable(rootEmitter));
+                }
             }
             catch
             {
@@ -551,9 +552,10 @@ namespace EvdeFen.Particles
         /// </summary>
         public static void Update()
         {
-            int particleCount = 0;
-            int emitterCount = 0;
-            bool starving = false;
+            // While paused, the statistics stay as the last update left them.
+            int particleCount = mPaused ? mParticleCount : 0;
+            int emitterCount = mPaused ? mEmitterCount : 0;
+            bool starving = mPaused && mStarving;
 
             if (!mPaused)
             {

@@ -115,6 +115,7 @@ namespace EvdeFen.Tests
             Particle particle = Engine.SpawnOne(type, Vector3.Zero);
 
             Engine.Near(Vector3.Normalize(new Vector3(10, 10, 0)) * 0.5f, particle.Velocity3D);
+            Assert.Equal(Vector3.Zero, Engine.SpawnOne(type, new Vector3(10, 10, 0)).Velocity3D);
         }
 
         [Fact]

@@ -71,12 +71,14 @@ namespace EvdeFen.Tests
         public void CameraFollowsTargetObjectAndDirection()
         {
             Engine.Start();
+            Engine.Near(Vector3.Normalize(-Engine.CameraPosition), Ralnevan.Camera.Forward);
             RalnevanObject target = new RalnevanObject();
             target.Position = new Vector3(10, 20, 0);
 
             Ralnevan.Camera.TargetObject = target;
             Ralnevan.Update(0.1f);
             Engine.Near(Matrix.CreateLookAt(Engine.CameraPosition, target.Position, Vector3.UnitZ), Ralnevan.ViewMatrix);
+            Engine.Near(Vector3.Normalize(target.Position - Engine.CameraPosition), Ralnevan.Camera.Forward);
 
             target.Position = new Vector3(-5, 0, 3);
             Ralnevan.Update(0.1f);
@@ -85,6 +87,12 @@ namespace EvdeFen.Tests
             Ralnevan.Camera.Forward = new Vector3(0, 2, 0);
             Ralnevan.Update(0.1f);
             Engine.Near(Matrix.CreateLookAt(Engine.CameraPosition, Engine.CameraPosition + Vector3.UnitY, Vector3.UnitZ), Ralnevan.ViewMatrix);
+
+            // A new camera with nothing to look at leaves the view as it was.
+            Matrix view = Ralnevan.ViewMatrix;
+            Ralnevan.Camera = new Camera();
+            Ralnevan.Update(0.1f);
+            Engine.Near(view, Ralnevan.ViewMatrix);
         }
 
         [Fact]

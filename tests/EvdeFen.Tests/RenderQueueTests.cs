@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using EvdeFen.Particles;
@@ -50,19 +52,25 @@ namespace EvdeFen.Tests
         {
             Engine.Start();
             Texture2D texture = ParticleSprite.SpriteSheet;
+            Texture2D other = Texture2D.FromFile(Engine.Device, Path.GetTempFileName());
             QuadRenderer.RenderOnNextFrame(ref texture, new Vector3(1, 2, 3), 4, 6, 0.5f, Color.White);
-            QuadRenderer.RenderOnNextFrame(ref texture, new Vector3(7, 8, 9), 2, 2, 0, Color.White);
+            QuadRenderer.RenderOnNextFrame(ref other, new Vector3(7, 8, 9), 2, 2, 0, Color.White);
 
             float[] vertices = Engine.Draw();
+            VertexBuffer drawn = Engine.Device.Vertices[0].VertexBuffer;
 
             Assert.Equal(2 * 4 * 12, vertices.Length);
             Assert.Equal(new[] { 1f, 2f, 3f, 0.5f, -2f, -3f }, vertices[0..6]);
             Assert.Equal(new[] { 7f, 8f, 9f, 0f, -1f, -1f }, vertices[48..54]);
+            // Each quad is drawn with its own texture, so the second quad's is the one left bound.
+            Effect sprite = (Effect)typeof(QuadRenderer).GetField("mSpriteEffect", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Assert.Same(other, sprite.Parameters["xTexture"].GetValueTexture2D());
             Assert.Null(Engine.Draw());
 
             StartSparks(RenderQueue.BlendMode.AlphaBlend);
             QuadRenderer.RenderOnNextFrame(ref texture, Vector3.Zero, 1, 1, 0, Color.White);
             Assert.Equal(3 * 4 * 12, Engine.Draw().Length);
+            Assert.True(drawn.IsDisposed);
         }
 
         [Fact]

@@ -20,6 +20,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public Matrix GetValueMatrix() { return (Matrix)mValue; }
         public Vector4 GetValueVector4() { return (Vector4)mValue; }
+        public Texture2D GetValueTexture2D() { return (Texture2D)mValue; }
     }
 
     public class EffectParameterCollection

@@ -1,5 +1,5 @@
-// A stand-in for the XNA Framework's GraphicsDevice: it draws nothing, and keeps what is set on it so
-// that a caller can read it back.
+// A stand-in for the XNA Framework's GraphicsDevice: it draws nothing, refuses a draw whose vertex range
+// runs past the bound vertex buffer, and keeps what is set on it so that a caller can read it back.
 namespace Microsoft.Xna.Framework.Graphics
 {
     public class GraphicsDevice
@@ -20,6 +20,11 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public void Clear(ClearOptions options, Color color, float depth, int stencil) { }
 
-        public void DrawIndexedPrimitives(PrimitiveType primitiveType, int baseVertex, int minVertexIndex, int numVertices, int startIndex, int primitiveCount) { }
+        public void DrawIndexedPrimitives(PrimitiveType primitiveType, int baseVertex, int minVertexIndex, int numVertices, int startIndex, int primitiveCount)
+        {
+            VertexStream stream = mVertices[0];
+            if ((baseVertex + minVertexIndex + numVertices) * stream.VertexStride > stream.VertexBuffer.SizeInBytes)
+                throw new System.InvalidOperationException("The vertex range runs past the bound vertex buffer.");
+        }
     }
 }
