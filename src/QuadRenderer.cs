@@ -68,7 +68,7 @@ namespace EvdeFen
                 vertOffset++;
             }
 
-            //release the last frame's buffers before making this frame's
+            //release the last batch's buffers before making this batch's
             if (mVertexBuffer != null)
                 mVertexBuffer.Dispose ();
             if (mIndexBuffer != null)
@@ -84,7 +84,6 @@ namespace EvdeFen
             //set globals
             mSpriteEffect.Parameters["xViewMat"].SetValue (Ralnevan.ViewMatrix);
             mSpriteEffect.Parameters["xProjMat"].SetValue (Ralnevan.ProjectionMatrix);
-            mSpriteEffect.Parameters["xTexture"].SetValue (mQuads[0].Texture);
             mSpriteEffect.CurrentTechnique = mSpriteEffect.Techniques["Billboard"];
             mSpriteEffect.CommitChanges ();
             mSpriteEffect.Begin ();
