@@ -122,7 +122,7 @@ namespace EvdeFen
             mRenderQueue = new RenderQueue();
         }
 
-        #region Me be interest are thay in!
+        #region Engine Methods
         public static void Initialize(Game game, GraphicsDeviceManager graphics, ContentManager content,
                                       float fieldOfView, float nearPlane, float farPlane,
                                       Vector3 cameraPosition, Vector3 cameraTarget,
@@ -142,7 +142,7 @@ namespace EvdeFen
                 throw new Exception("Graphics Device does not seem to support Pixel Shader model 1.0");
 
             // Example: a 1280 by 720 back buffer gives 1280 / 720, about 1.78.
-            mAspectRatio = (float)mGraphics.PreferredBackBufferWidth / (float)mGraphics.PreferredBackBufferHeight;
+            mAspectRatio = (float)mGraphics.PreferredBackBufferWidth / mGraphics.PreferredBackBufferHeight;
             mFieldOfView = fieldOfView;
             mNearPlane = nearPlane;
             mFarPlane = farPlane;
