@@ -174,20 +174,20 @@ namespace EvdeFen
                 string initFrom = null;
 
                 // Check for Surface Child Node with child node 'init_from'
-                XmlNode XmlPimp = XmlHelper.GetChildNode(child, "surface");
-                if (XmlPimp != null)
+                XmlNode surfaceOrSampler = XmlHelper.GetChildNode(child, "surface");
+                if (surfaceOrSampler != null)
                 {
-                    XmlNode initText = XmlHelper.GetChildNode(XmlPimp, "init_from");
+                    XmlNode initText = XmlHelper.GetChildNode(surfaceOrSampler, "init_from");
                     initFrom = initText.InnerText;
                 }
 
                 // Check for sampler2d child node with child node 'source'
-                XmlPimp = XmlHelper.GetChildNode(child, "sampler2D");
+                surfaceOrSampler = XmlHelper.GetChildNode(child, "sampler2D");
                 // This check runs after the surface check, so a parameter that has both keeps the
                 // sampler2D source.
-                if (XmlPimp != null)
+                if (surfaceOrSampler != null)
                 {
-                    XmlNode initText = XmlHelper.GetChildNode(XmlPimp, "source");
+                    XmlNode initText = XmlHelper.GetChildNode(surfaceOrSampler, "source");
                     initFrom = initText.InnerText;
                 }
 
@@ -209,7 +209,7 @@ namespace EvdeFen
             foreach (XmlNode child in techChildren)
             {
                 XmlNode color = XmlHelper.GetChildNode(child, "color");
-                XmlNode pimpTexture = XmlHelper.GetChildNode(child, "texture");
+                XmlNode texture = XmlHelper.GetChildNode(child, "texture");
 
                 // Only the ambient, emission and diffuse children of this shader element are read;
                 // any other child, such as specular, is ignored.
@@ -235,9 +235,9 @@ namespace EvdeFen
                             float[] setColor = StringHelper.ConvertStringToFloatArray(color.InnerText);
                             mDiffuseColor = ColorFromFloatArray(setColor);
                         }
-                        if (pimpTexture != null)
+                        if (texture != null)
                         {
-                            string key = XmlHelper.GetXmlAttribute(pimpTexture, "texture");
+                            string key = XmlHelper.GetXmlAttribute(texture, "texture");
                             // Example: a texture attribute "samp" whose sampler sources "surf",
                             // whose surface in turn inits from "img", resolves to "img", which is
                             // the key looked up in textures.
