@@ -79,7 +79,7 @@ namespace EvdeFen.Particles
             mForceVector = mDirection;
             // A zero direction is left unnormalized, so it yields a zero target that slows the
             // emission to rest.
-            if(mForceVector != new Vector3(0.0f, 0.0f, 0.0f)) mForceVector.Normalize();
+            if(mForceVector != Vector3.Zero) mForceVector.Normalize();
             mForceVector = Vector3.Multiply(mForceVector, mMagnitude);
         }
 

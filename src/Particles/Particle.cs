@@ -82,7 +82,7 @@ namespace EvdeFen.Particles
             this.mWidth = width;
             this.mHeight = height;
             this.mRotation = initialRotation;
-            this.mVelocity = new Vector3(0.0f, 0.0f, 0.0f);
+            this.mVelocity = Vector3.Zero;
         }
 
         private Particle() //Used exclusively for cloning. DO NOT USE
@@ -153,7 +153,7 @@ namespace EvdeFen.Particles
             float time = Ralnevan.ElapsedSeconds;
             // Running products for red, green, blue and alpha, each starting at 1, so with no
             // modifiers the particle is opaque white at scale 1.
-            float[] colorRed = new float[] { 1.0f, 1.0f, 1.0f, 1.0f };
+            float[] colorProduct = new float[] { 1.0f, 1.0f, 1.0f, 1.0f };
             mScale = 1.0f;
             for (int i = 0; i < mMyModifiers.Count; i++)
             {
@@ -162,10 +162,10 @@ namespace EvdeFen.Particles
                 // Each channel is scaled to 0..1 and multiplied in, so tints combine like filters:
                 // a modifier with red 128 after one with red 255 leaves 1.0 × 0.502, which becomes
                 // about 128 again when mColor is built.
-                colorRed[0] *= ((float)c.R) / 255.0f;
-                colorRed[1] *= ((float)c.G) / 255.0f;
-                colorRed[2] *= ((float)c.B) / 255.0f;
-                colorRed[3] *= ((float)c.A) / 255.0f;
+                colorProduct[0] *= c.R / 255.0f;
+                colorProduct[1] *= c.G / 255.0f;
+                colorProduct[2] *= c.B / 255.0f;
+                colorProduct[3] *= c.A / 255.0f;
 
                 // Scale restarts at 1 every frame, so modifier scales never compound across
                 // frames. Rotation is never reset: angular velocity is integrated over elapsed
@@ -173,7 +173,7 @@ namespace EvdeFen.Particles
                 mScale *= modifier.Scale(mAge);
                 mRotation += modifier.AngularVelocity(mAge) * time;
             }
-            mColor = new Color((byte)(colorRed[0] * 255), (byte)(colorRed[1] * 255), (byte)(colorRed[2] * 255), (byte)(colorRed[3] * 255));
+            mColor = new Color((byte)(colorProduct[0] * 255), (byte)(colorProduct[1] * 255), (byte)(colorProduct[2] * 255), (byte)(colorProduct[3] * 255));
             // Keeps rotation under one full turn; the C# remainder keeps the sign, so a negative
             // spin stays above minus two pi.
             mRotation %= (float)(2 * Math.PI);
