@@ -94,10 +94,10 @@ namespace EvdeFen.Particles
         /// the changes.  It is up to the calling method to do a 
         /// velocity accumulator calculation.
         /// </summary>
-        /// <param name="newCenter">the emission of whom we're calculation according to</param>
-        private void RecalculateForceVector(Emission newCenter)
+        /// <param name="emission">the emission to calculate the vector for</param>
+        private void RecalculateForceVector(Emission emission)
         {
-            mForceVector = mCenter.Position3D + mCentralDisplacement - newCenter.Position3D;
+            mForceVector = mCenter.Position3D + mCentralDisplacement - emission.Position3D;
             if (mForceVector != Vector3.Zero)
                 mForceVector.Normalize();
             mForceVector = Vector3.Multiply(mForceVector, mMagnitude);   

@@ -61,13 +61,13 @@ namespace EvdeFen.Particles
         /// the XY plane by mMagnitude * dT radians, in the same sense as Vortex, keeping its
         /// distance; a frame of no time moves nothing.
         /// </summary>
-        private void RecalculateDisplacementVector(Emission newCenter, float dT)
+        private void RecalculateDisplacementVector(Emission emission, float dT)
         {
             mForceVector = Vector3.Zero;
             if (dT == 0)
                 return;
 
-            Vector3 radius = newCenter.Position3D - (mCenter.Position3D + mCentralDisplacement);
+            Vector3 radius = emission.Position3D - (mCenter.Position3D + mCentralDisplacement);
             double angle = (mClockwise ? -mMagnitude : mMagnitude) * dT;
             float cos = (float)System.Math.Cos(angle);
             float sin = (float)System.Math.Sin(angle);

@@ -63,9 +63,9 @@ namespace EvdeFen.Particles
         /// A force of the magnitude at right angles, in the XY plane, to the line from the center
         /// to the emission: clockwise as seen from +Z (turning +Y toward +X), or the other way.
         /// </summary>
-        private void RecalculateForceVector(Emission newCenter)
+        private void RecalculateForceVector(Emission emission)
         {
-            Vector3 radius = newCenter.Position3D - (mCenter.Position3D + mCentralDisplacement);
+            Vector3 radius = emission.Position3D - (mCenter.Position3D + mCentralDisplacement);
             if (mClockwise)
                 mForceVector = new Vector3(radius.Y, -radius.X, 0);
             else
