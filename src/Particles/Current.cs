@@ -56,8 +56,7 @@ namespace EvdeFen.Particles
 
         public override object Clone()
         {
-            Current ret = new Current(mName + "_clone", mLifeExpectancy, mDelay, mDirection, mMagnitude);
-            return ret;
+            return new Current(mName + "_clone", mLifeExpectancy, mDelay, mDirection, mMagnitude);
         }
 
         public override void Update(Emission emission)

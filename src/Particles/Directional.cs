@@ -24,9 +24,7 @@ namespace EvdeFen.Particles
 
         public override object Clone()
         {
-            Directional retVal = new Directional(mName + "_clone", this.mLifeExpectancy, this.mDelay, this.mDirection, this.mMagnitude);
-
-            return retVal;
+            return new Directional(mName + "_clone", this.mLifeExpectancy, this.mDelay, this.mDirection, this.mMagnitude);
         }
 
         public override void Update(Emission emission)

@@ -60,8 +60,7 @@ namespace EvdeFen.Particles
         /// subscribed to by an emitter or emission.</returns>
         public override object Clone()
         {
-            Gravitational newForce = new Gravitational(mName + "_clone", mLifeExpectancy, mDelay, mCenter, mCentralDisplacement, mMagnitude);
-            return newForce;
+            return new Gravitational(mName + "_clone", mLifeExpectancy, mDelay, mCenter, mCentralDisplacement, mMagnitude);
         }
 
         /// <summary>

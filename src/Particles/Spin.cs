@@ -40,10 +40,8 @@ namespace EvdeFen.Particles
 
         public override object  Clone()
         {
-            Spin spin = new Spin(mName + "_clone", mLifeExpectancy, mDelay, mCenter, mCentralDisplacement,
+            return new Spin(mName + "_clone", mLifeExpectancy, mDelay, mCenter, mCentralDisplacement,
                 mMagnitude, mClockwise);
-
-            return spin;
         }
 
         public override void  Update(Emission  emission)

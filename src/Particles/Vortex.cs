@@ -43,10 +43,8 @@ namespace EvdeFen.Particles
 
         public override object  Clone()
         {
-            Vortex curl = new Vortex(mName + "_clone", mLifeExpectancy, mDelay, mCenter, mCentralDisplacement,
+            return new Vortex(mName + "_clone", mLifeExpectancy, mDelay, mCenter, mCentralDisplacement,
                 mMagnitude, mClockwise);
-
-            return curl;
         }
 
         public override void  Update(Emission  emission)
