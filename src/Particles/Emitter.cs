@@ -214,8 +214,7 @@ namespace EvdeFen.Particles
         {
             if (!mScriptedEmissions.ContainsKey(time))
                 mScriptedEmissions.Add(time, new System.Collections.Generic.List<Emission>());
-            var alist = mScriptedEmissions[time];
-            alist.Add(emission);
+            mScriptedEmissions[time].Add(emission);
         }
 
         public virtual void SubscribeEmissionsToForce(Force force)
@@ -384,7 +383,6 @@ namespace EvdeFen.Particles
                 {
                     mSpawnCounter += Ralnevan.ElapsedSeconds;
 
-                    float a = 1;
                     while (mSpawnCounter > 0 && !Suicidal)
                     {
                         mStarved = Sparx.ParticleCount > Sparx.ParticleBudget;
@@ -396,7 +394,7 @@ namespace EvdeFen.Particles
                             if (mMinMuzzleVelocity > mMaxMuzzleVelocity)
                                 mv = mMinMuzzleVelocity;
                             else
-                                mv = a * (mMinMuzzleVelocity + Sparx.RandomFloat * (mMaxMuzzleVelocity - mMinMuzzleVelocity));
+                                mv = mMinMuzzleVelocity + Sparx.RandomFloat * (mMaxMuzzleVelocity - mMinMuzzleVelocity);
 
                             Vector3 newVelocity = new Vector3(
                                                     mMinTrajectory.X + Sparx.RandomFloat * (mMaxTrajectory.X - mMinTrajectory.X),
