@@ -53,12 +53,11 @@ namespace EvdeFen.Particles
             if (SpriteSheet == null)
             {
                 var assembly = System.Reflection.Assembly.GetExecutingAssembly();
-                var ria = assembly.GetManifestResourceNames();
-                foreach (var ri in ria)
+                foreach (var resourceName in assembly.GetManifestResourceNames())
                 {
                     // The sheet loads only when the assembly embeds this resource set; otherwise
                     // SpriteSheet stays null and each later construction tries again.
-                    if (ri == "EvdeFen.Resources.resources")
+                    if (resourceName == "EvdeFen.Resources.resources")
                     {
                         SpriteSheet = Ralnevan.ResourceContent.Load<Texture2D>("ParticleSpritesSTD");
                     }
