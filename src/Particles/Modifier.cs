@@ -155,8 +155,8 @@ namespace EvdeFen.Particles
             , float fScale
             , float iOpacity
             , float fOpacity
-            , float iRotation
-            , float fRotation
+            , float iAngularVelocity
+            , float fAngularVelocity
         )
         {
             mName = name;
@@ -167,8 +167,8 @@ namespace EvdeFen.Particles
             mFScale = fScale;
             mIOpacity = iOpacity;
             mFOpacity = fOpacity;
-            mIAngularVelocity = iRotation;
-            mFAngularVelocity = fRotation;
+            mIAngularVelocity = iAngularVelocity;
+            mFAngularVelocity = fAngularVelocity;
             mDelay = delay;
         }
 
