@@ -189,7 +189,7 @@ namespace EvdeFen.Particles
             mWorldMatrix = Matrix.Identity;
             mBudget = particleBudget;
             mVerbose = verbose;
-            mDepthYRatio = (Ralnevan.FarPlane - Ralnevan.NearPlane) / (float)Ralnevan.Graphics.PreferredBackBufferHeight;
+            mDepthYRatio = (Ralnevan.FarPlane - Ralnevan.NearPlane) / Ralnevan.Graphics.PreferredBackBufferHeight;
             mAutoJigglies = new List<Particle>();
         }
 
@@ -303,8 +303,7 @@ namespace EvdeFen.Particles
 
         private static Emitter CreateRoot(SaveFileStruct saveFile)
         {
-            Emitter root = CreateParticleEntity(saveFile) as Emitter;
-            return root;
+            return CreateParticleEntity(saveFile) as Emitter;
         }
 
         /// <summary>
@@ -343,7 +342,7 @@ namespace EvdeFen.Particles
                     }
                 case SaveFileStruct.EntityType.Particle:
                     {
-                        Particle particle = new Particle(Vector3.Zero, saveFile.ParticleAttributes.LifeSpan, (string)null,
+                        Particle particle = new Particle(Vector3.Zero, saveFile.ParticleAttributes.LifeSpan, null,
                             saveFile.ParticleAttributes.Width, saveFile.ParticleAttributes.Height, 0f);
                         entity = particle;
                         particle.Name = saveFile.CommonAttributes.Name;
