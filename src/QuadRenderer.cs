@@ -48,7 +48,7 @@ namespace EvdeFen
             float[] verts = new float[mQuads.Count * Quad.SizeInBytesAllVerts() / sizeof (float)];
             ushort[] inds = new ushort[mQuads.Count * 6];
 
-            int vertOffset = 0;
+            int quadOffset = 0;
             int vertexCounter = 0;
             int indCounter = 0;
             for (int i=0; i<mQuads.Count; i++)
@@ -59,13 +59,13 @@ namespace EvdeFen
                     verts[vertexCounter++] = raw_v[v];
                 }
 
-                ushort[] raw_i = Quad.GetRawIndexArray (vertOffset);
+                ushort[] raw_i = Quad.GetRawIndexArray (quadOffset);
                 for (int v = 0; v < raw_i.Length; v++)
                 {
                     inds[indCounter++] = raw_i[v];
                 }
 
-                vertOffset++;
+                quadOffset++;
             }
 
             //release the last batch's buffers before making this batch's
